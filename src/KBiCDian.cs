@@ -38,9 +38,9 @@ namespace KBiCDianBD
 
 
         /// <summary>
-        /// Retries once after a reconnect on CommunicationException or TimeoutException. A second
-        /// failure in the retry is not caught here, so it escapes as the raw WCF exception, not as
-        /// a COMException.
+        /// Retries once after a reconnect on CommunicationException. A second failure in the retry
+        /// is not caught here, so it escapes as the raw WCF exception, not as a COMException. After
+        /// a TimeoutException it reconnects but does not send the update again.
         /// </summary>
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
@@ -66,13 +66,11 @@ namespace KBiCDianBD
                 if (retry == null) return DBNull.Value;
                 return retry;
             }
-            catch (TimeoutException)
+            catch (TimeoutException e)
             {
+                // The update may already have reached the server, so it is not sent again.
                 this.InicializaServer();
-                object retry = this.com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (retry == null) return DBNull.Value;
-                return retry;
-
+                throw new COMException(e.GetType().FullName + this.Message);
             }
             catch (Exception exception)
             {
@@ -309,13 +307,13 @@ namespace KBiCDianBD
             {
                 p_data_out = 0;
                 p_txtError = e.Message;
-                return 0;
+                return 1;
             }
             catch (TimeoutException e)
             {
                 p_data_out = 0;
                 p_txtError = e.Message;
-                return 0;
+                return 1;
             }
             catch (Exception exception)
             {
@@ -325,8 +323,9 @@ namespace KBiCDianBD
 
         /// <summary>
         /// Opens a new channel with the stored endpoint values and logs in again with the stored
-        /// input. A login result of 1 is turned into a COMException carrying the server's error
-        /// text. This throws inside the caller's catch block, so the original call is abandoned.
+        /// input. A login result of 1, a refusal or a channel failure, is turned into a COMException
+        /// carrying its error text. This throws inside the caller's catch block, so the original
+        /// call is abandoned.
         /// </summary>
         private void InicializaServer()
         {
@@ -341,8 +340,10 @@ namespace KBiCDianBD
         {
             this.g_valueA = valueA;
             this.g_valueB = valueB;
-            // The previous channel is replaced without being closed, so it is left for the runtime
-            // to release.
+            if (this.com != null)
+            {
+                ((IClientChannel)this.com).Abort();
+            }
             var discovery = new ServiceWrapper<ServiceReference.IKBiCDianWCF>(valueA, valueB);
             this.com = discovery.Channel;
         }
@@ -523,8 +524,8 @@ namespace KBiCDianBD
         }
 
         /// <summary>
-        /// Retried once after reconnecting. The SQL can run twice if the first request reached the
-        /// server.
+        /// Retried once after reconnecting on a channel error. The SQL can run twice if the first
+        /// request reached the server. After a timeout it reconnects but does not send the SQL again.
         /// </summary>
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
@@ -549,14 +550,10 @@ namespace KBiCDianBD
                 pDataOUT = pDataOut;
                 return c;
             }
-            catch (TimeoutException)
+            catch (TimeoutException e)
             {
                 this.InicializaServer();
-                object[] pArr = (object[])pDataIN;
-                object[] pDataOut;
-                int c = this.com.EjecutarSQL(pArr, out pDataOut, out pStError);
-                pDataOUT = pDataOut;
-                return c;
+                throw new COMException(e.GetType().FullName + "  " + this.Message);
             }
             catch (Exception exception)
             {

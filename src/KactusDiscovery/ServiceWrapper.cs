@@ -14,6 +14,8 @@ namespace KactusDiscovery
         {
             var factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), new EndpointAddress("net.tcp://" + server + "/" + service));
             this.Channel = factory.CreateChannel();
+            // The factory serves this channel alone, so it is released with it.
+            ((ICommunicationObject)this.Channel).Closed += (sender, e) => factory.Abort();
         }
     }
 }

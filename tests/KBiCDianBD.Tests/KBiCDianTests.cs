@@ -212,9 +212,10 @@ namespace KBiCDianBD.Tests
             this.server.Restart();
             Assert.Equal("T1", this.GetRecords(bridge, "Turnos", "", ""));
             this.server.Restart();
-            Assert.Equal(DBNull.Value, bridge.AS_ApplyUpdates("Turnos", "T2", 0, out this.count, ref this.ownerData));
-            Assert.Equal("T1\nT2", this.GetRecords(bridge, "Turnos", "", ""));
+            Assert.Contains("El tiempo de inactividad ha sido superado", Assert.Throws<COMException>(() => bridge.AS_ApplyUpdates("Turnos", "T2", 0, out this.count, ref this.ownerData)).Message);
+            Assert.Equal("T1", this.GetRecords(bridge, "Turnos", "", ""));
             this.server.Restart();
+            Assert.Throws<COMException>(() => bridge.EjecutarSQL(new object[] { "SELECT 1" }, out this.dataOut, out this.error));
             Assert.Equal(1, bridge.EjecutarSQL(new object[] { "SELECT 1" }, out this.dataOut, out this.error));
             this.server.Restart();
             Assert.Contains("El tiempo de inactividad ha sido superado", Assert.Throws<COMException>(() => bridge.BuscarFechaServidor()).Message);
