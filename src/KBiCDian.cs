@@ -33,8 +33,8 @@ namespace KBiCDianBD
         /// <summary>
         /// Endpoint arguments from the last Set_Appserver call, reused when reconnecting.
         /// </summary>
-        private string g_valueA;
-        private string g_valueB;
+        private string g_server;
+        private string g_service;
 
 
         /// <summary>
@@ -329,23 +329,22 @@ namespace KBiCDianBD
         /// </summary>
         private void InicializaServer()
         {
-            this.Set_Appserver(this.g_valueA, this.g_valueB);
+            this.Set_Appserver(this.g_server, this.g_service);
             if (this.ProgramLogin(this.g_data_in, out this.g_data_out, out this.g_Txterror) == 1)
             {
                 throw new COMException(this.g_Txterror);
             }
         }
 
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string server, string service)
         {
-            this.g_valueA = valueA;
-            this.g_valueB = valueB;
+            this.g_server = server;
+            this.g_service = service;
             if (this.com != null)
             {
                 ((IClientChannel)this.com).Abort();
             }
-            var discovery = new ServiceWrapper<ServiceReference.IKBiCDianWCF>(valueA, valueB);
-            this.com = discovery.Channel;
+            this.com = new ServiceWrapper<ServiceReference.IKBiCDianWCF>(server, service).Channel;
         }
 
         /// <summary>
