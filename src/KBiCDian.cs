@@ -18,7 +18,7 @@ namespace KBiCDianBD
         /// Text shown to the COM client when a channel error or timeout is not retried. Several
         /// handlers append it to the exception type name.
         /// </summary>
-        string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
+        string InactivityMessage = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
         /// <summary>
         /// Created only by Set_Appserver, so any call made before it fails on a null channel and
         /// surfaces as a COMException.
@@ -70,7 +70,7 @@ namespace KBiCDianBD
             {
                 // The update may already have reached the server, so it is not sent again.
                 this.InicializaServer();
-                throw new COMException(e.GetType().FullName + this.Message);
+                throw new COMException(e.GetType().FullName + this.InactivityMessage);
             }
             catch (Exception exception)
             {
@@ -167,7 +167,7 @@ namespace KBiCDianBD
             }
             catch (TimeoutException e)
             {
-                throw new COMException(e.GetType().FullName + this.Message);
+                throw new COMException(e.GetType().FullName + this.InactivityMessage);
             }
             catch (Exception exception)
             {
@@ -193,7 +193,7 @@ namespace KBiCDianBD
             }
             catch (TimeoutException e)
             {
-                throw new COMException(e.GetType().FullName + this.Message);
+                throw new COMException(e.GetType().FullName + this.InactivityMessage);
             }
             catch (Exception exception)
             {
@@ -219,7 +219,7 @@ namespace KBiCDianBD
             }
             catch (TimeoutException e)
             {
-                throw new COMException(e.GetType().FullName + this.Message);
+                throw new COMException(e.GetType().FullName + this.InactivityMessage);
             }
             catch (Exception exception)
             {
@@ -245,7 +245,7 @@ namespace KBiCDianBD
             }
             catch (TimeoutException e)
             {
-                throw new COMException(e.GetType().FullName + this.Message);
+                throw new COMException(e.GetType().FullName + this.InactivityMessage);
             }
             catch (Exception exception)
             {
@@ -273,7 +273,7 @@ namespace KBiCDianBD
             }
             catch (TimeoutException e)
             {
-                throw new COMException(e.GetType().FullName + this.Message);
+                throw new COMException(e.GetType().FullName + this.InactivityMessage);
             }
             catch (Exception exception)
             {
@@ -375,11 +375,11 @@ namespace KBiCDianBD
             }
             catch (CommunicationException e)
             {
-                throw new COMException(e.GetType().FullName + this.Message);
+                throw new COMException(e.GetType().FullName + this.InactivityMessage);
             }
             catch (TimeoutException e)
             {
-                throw new COMException(e.GetType().FullName + this.Message);
+                throw new COMException(e.GetType().FullName + this.InactivityMessage);
             }
             catch (Exception exception)
             {
@@ -403,11 +403,11 @@ namespace KBiCDianBD
             }
             catch (CommunicationException e)
             {
-                throw new COMException(e.GetType().FullName + "  " + this.Message);
+                throw new COMException(e.GetType().FullName + "  " + this.InactivityMessage);
             }
             catch (TimeoutException e)
             {
-                throw new COMException(e.GetType().FullName + "  " + this.Message);
+                throw new COMException(e.GetType().FullName + "  " + this.InactivityMessage);
 
             }
             catch (Exception exception)
@@ -428,11 +428,11 @@ namespace KBiCDianBD
             }
             catch (CommunicationException e)
             {
-                throw new COMException(e.GetType().FullName + "  " + this.Message);
+                throw new COMException(e.GetType().FullName + "  " + this.InactivityMessage);
             }
             catch (TimeoutException e)
             {
-                throw new COMException(e.GetType().FullName + "  " + this.Message);
+                throw new COMException(e.GetType().FullName + "  " + this.InactivityMessage);
 
             }
             catch (Exception exception)
@@ -456,11 +456,11 @@ namespace KBiCDianBD
             }
             catch (CommunicationException e)
             {
-                throw new COMException(e.GetType().FullName + "  " + this.Message);
+                throw new COMException(e.GetType().FullName + "  " + this.InactivityMessage);
             }
             catch (TimeoutException e)
             {
-                throw new COMException(e.GetType().FullName + "  " + this.Message);
+                throw new COMException(e.GetType().FullName + "  " + this.InactivityMessage);
 
             }
             catch (Exception exception)
@@ -483,11 +483,11 @@ namespace KBiCDianBD
             }
             catch (CommunicationException e)
             {
-                throw new COMException(e.GetType().FullName + "  " + this.Message);
+                throw new COMException(e.GetType().FullName + "  " + this.InactivityMessage);
             }
             catch (TimeoutException e)
             {
-                throw new COMException(e.GetType().FullName + "  " + this.Message);
+                throw new COMException(e.GetType().FullName + "  " + this.InactivityMessage);
 
             }
             catch (Exception exception)
@@ -509,11 +509,11 @@ namespace KBiCDianBD
             }
             catch (CommunicationException e)
             {
-                throw new COMException(e.GetType().FullName + "  " + this.Message);
+                throw new COMException(e.GetType().FullName + "  " + this.InactivityMessage);
             }
             catch (TimeoutException e)
             {
-                throw new COMException(e.GetType().FullName + "  " + this.Message);
+                throw new COMException(e.GetType().FullName + "  " + this.InactivityMessage);
 
             }
             catch (Exception exception)
@@ -552,7 +552,7 @@ namespace KBiCDianBD
             catch (TimeoutException e)
             {
                 this.InicializaServer();
-                throw new COMException(e.GetType().FullName + "  " + this.Message);
+                throw new COMException(e.GetType().FullName + "  " + this.InactivityMessage);
             }
             catch (Exception exception)
             {
@@ -580,11 +580,11 @@ namespace KBiCDianBD
             }
             catch (CommunicationException e)
             {
-                throw new COMException(e.GetType().FullName + "  " + this.Message);
+                throw new COMException(e.GetType().FullName + "  " + this.InactivityMessage);
             }
             catch (TimeoutException e)
             {
-                throw new COMException(e.GetType().FullName + "  " + this.Message);
+                throw new COMException(e.GetType().FullName + "  " + this.InactivityMessage);
 
             }
             catch (Exception exception)
@@ -613,11 +613,11 @@ namespace KBiCDianBD
             }
             catch (CommunicationException e)
             {
-                throw new COMException(e.GetType().FullName + "  " + this.Message);
+                throw new COMException(e.GetType().FullName + "  " + this.InactivityMessage);
             }
             catch (TimeoutException e)
             {
-                throw new COMException(e.GetType().FullName + "  " + this.Message);
+                throw new COMException(e.GetType().FullName + "  " + this.InactivityMessage);
 
             }
             catch (Exception exception)
@@ -643,11 +643,11 @@ namespace KBiCDianBD
             }
             catch (CommunicationException e)
             {
-                throw new COMException(e.GetType().FullName + "  " + this.Message);
+                throw new COMException(e.GetType().FullName + "  " + this.InactivityMessage);
             }
             catch (TimeoutException e)
             {
-                throw new COMException(e.GetType().FullName + "  " + this.Message);
+                throw new COMException(e.GetType().FullName + "  " + this.InactivityMessage);
 
             }
             catch (Exception exception)
