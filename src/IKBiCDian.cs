@@ -2,7 +2,6 @@ namespace KBiCDianBD
 {
     using System;
     using System.Runtime.InteropServices;
-    using KBiCDianBD;
    
     /// <summary>
     /// COM-facing members of the bridge. The data-provider calls (AS_ methods) are exposed through

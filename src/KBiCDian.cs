@@ -93,8 +93,7 @@ namespace KBiCDianBD
                 Params = "";
             }
             object[] paramArray = null;
-            // The DBNull test can never be true here, because DBNull was already replaced above.
-            if ((Params is object[]) && !(Params is DBNull))
+            if (Params is object[])
             {
                 paramArray = (object[])Params;
             }
@@ -293,9 +292,8 @@ namespace KBiCDianBD
                 this.g_data_in = p_data_in;
                 // p_data_in must be an object[]. A cast failure is reported by the general handler
                 // as a COMException with only the message.
-                object[] dataIn = (object[])p_data_in;
                 object[] dataOut = null;
-                int result = this.com.ProgramLogin(dataIn, out dataOut, out p_txtError);
+                int result = this.com.ProgramLogin((object[])p_data_in, out dataOut, out p_txtError);
                 p_data_out = dataOut;
                 return result;
             }
@@ -445,9 +443,8 @@ namespace KBiCDianBD
         {
             try
             {
-                object[] pArr = (object[])pArrPrograma;
                 object[] pDataOut;
-                this.com.BuscarPathProgramaArreglo(pArr, pStParams, pStTipUsua, pStCodUsua, out pDataOut);
+                this.com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out pDataOut);
                 pDataOUT = pDataOut;
             }
             catch (FaultException fault)
@@ -473,9 +470,7 @@ namespace KBiCDianBD
         {
             try
             {
-                object[] pArr = (object[])pDataIN;
-                int result = this.com.GenerarRMT(pArr);
-                return result;
+                return this.com.GenerarRMT((object[])pDataIN);
             }
             catch (FaultException fault)
             {
@@ -500,8 +495,7 @@ namespace KBiCDianBD
         {
             try
             {
-                object[] pArr = (object[])pDataIN;
-                this.com.AsignaEmpresa(pArr);
+                this.com.AsignaEmpresa((object[])pDataIN);
             }
             catch (FaultException fault)
             {
@@ -530,9 +524,8 @@ namespace KBiCDianBD
         {
             try
             {
-                object[] pArr = (object[])pDataIN;
                 object[] pDataOut;
-                int c = this.com.EjecutarSQL(pArr, out pDataOut, out pStError);
+                int c = this.com.EjecutarSQL((object[])pDataIN, out pDataOut, out pStError);
                 pDataOUT = pDataOut;
                 return c;
             }
@@ -543,9 +536,8 @@ namespace KBiCDianBD
             catch (CommunicationException)
             {
                 this.InicializaServer();
-                object[] pArr = (object[])pDataIN;
                 object[] pDataOut;
-                int c = this.com.EjecutarSQL(pArr, out pDataOut, out pStError);
+                int c = this.com.EjecutarSQL((object[])pDataIN, out pDataOut, out pStError);
                 pDataOUT = pDataOut;
                 return c;
             }
